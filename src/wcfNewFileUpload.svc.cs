@@ -50,7 +50,7 @@ namespace WeddingMgntWCF
 
         public string FolderPath()
         {
-            string strRootPath = "G:\\WeddingMgnt_New";
+            string strRootPath = Path.GetFullPath(System.Configuration.ConfigurationManager.AppSettings["FolderPath"]);
             return strRootPath;
         }
     }
