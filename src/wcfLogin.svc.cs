@@ -65,7 +65,7 @@ namespace WeddingMgntWCF
                         strEvents = StoreAccountDetails(ocVerification.FirstName, ocVerification.LastName, Convert.ToDateTime(ocVerification.dob), ocVerification.mobileno, ocVerification.emailAddress, ocVerification.Address, Convert.ToInt32(ocVerification.Gender), Convert.ToInt32(ocVerification.ParentId), Convert.ToInt32(ocVerification.AdultStatus), ocVerification.DialingCode, ocVerification.Password);
                         break;
                     case "CountryLike":
-                        strEvents = GetCountryLike(objUser.encryptedJson);
+                        strEvents = GetCountryLike(ocVerification.Text);
                         break;
                     case "MobileOTPGenrate":
                         strEvents = MobileOTPGenrate(ocVerification.mobileno, ocVerification.DialingCode);
