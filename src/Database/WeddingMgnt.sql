@@ -21,6 +21,12 @@ CREATE TABLE IF NOT EXISTS EventUser (WeddingInfoId int REFERENCES WeddingInfo, 
     PRIMARY KEY (WeddingInfoId, UserId));
 CREATE TABLE IF NOT EXISTS Guest (GuestId serial PRIMARY KEY, WeddingInfoId int NOT NULL REFERENCES WeddingInfo, GuestTypeId int NOT NULL,
     GuestName text, ContactNo text);
+CREATE TABLE IF NOT EXISTS LoveStory (WeddingInfoId int PRIMARY KEY REFERENCES WeddingInfo, StoryText text, StoryImage text,
+    Status int NOT NULL DEFAULT 1, UpdatedBy int);
+CREATE TABLE IF NOT EXISTS RSVPEventTemp (ETempId serial PRIMARY KEY, WeddingInfoId int NOT NULL REFERENCES WeddingInfo, Template text,
+    CreatedBy int, Flag int, TypeId int);
+CREATE TABLE IF NOT EXISTS RSVPSchedule (RSVPSchId serial PRIMARY KEY, WeddingInfoId int NOT NULL REFERENCES WeddingInfo, RSVPJson text,
+    UserId int, ParentId int, Flag int, IsDone boolean NOT NULL DEFAULT false);
 
 INSERT INTO Country (CountryName, DialingCode) VALUES ('India', '+91'), ('Indonesia', '+62'), ('United Kingdom', '+44'), ('United States', '+1')
     ON CONFLICT DO NOTHING;
