@@ -27,6 +27,11 @@ CREATE TABLE IF NOT EXISTS RSVPEventTemp (ETempId serial PRIMARY KEY, WeddingInf
     CreatedBy int, Flag int, TypeId int);
 CREATE TABLE IF NOT EXISTS RSVPSchedule (RSVPSchId serial PRIMARY KEY, WeddingInfoId int NOT NULL REFERENCES WeddingInfo, RSVPJson text,
     UserId int, ParentId int, Flag int, IsDone boolean NOT NULL DEFAULT false);
+CREATE TABLE IF NOT EXISTS PhotoAlbum (AlbumId serial PRIMARY KEY, AlbumName text NOT NULL, OccId int REFERENCES Occasion,
+    WeddingInfoId int NOT NULL REFERENCES WeddingInfo, CoverImage text, AccessFlag int, CreatedBy int, UpdatedBy int, UNIQUE (WeddingInfoId, AlbumName));
+CREATE TABLE IF NOT EXISTS AlbumImage (ImageId serial PRIMARY KEY, AlbumId int NOT NULL REFERENCES PhotoAlbum, ImageName text NOT NULL, CreatedBy int);
+CREATE TABLE IF NOT EXISTS SaveTheDate (STDId serial PRIMARY KEY, WeddingInfoId int NOT NULL REFERENCES WeddingInfo, ImageName text NOT NULL, CreatedBy int);
+CREATE TABLE IF NOT EXISTS VendorImage (ImageId serial PRIMARY KEY, VendorId int NOT NULL, ImageName text NOT NULL, IsDefault int NOT NULL DEFAULT 0);
 
 INSERT INTO Country (CountryName, DialingCode) VALUES ('India', '+91'), ('Indonesia', '+62'), ('United Kingdom', '+44'), ('United States', '+1')
     ON CONFLICT DO NOTHING;
