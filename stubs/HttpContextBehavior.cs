@@ -1,7 +1,8 @@
 // Stand-in for IIS's ASP.NET compatibility mode, which Mono's WCF host lacks: Mono runs an
 // operation where HttpContext.Current is null, and the services read Server.MapPath from it.
 // This service behavior (registered in Web.config) sets it from the request that Mono's host
-// hands to WCF, and clears it again after the reply.
+// hands to WCF, and clears it again after the reply. It also makes each call get its own
+// service object, as under IIS.
 using System;
 using System.Collections.ObjectModel;
 using System.Reflection;
@@ -22,7 +23,11 @@ namespace MonoHost
 
         public void AddBindingParameters(ServiceDescription description, ServiceHostBase host, Collection<ServiceEndpoint> endpoints, BindingParameterCollection parameters) { }
 
-        public void Validate(ServiceDescription description, ServiceHostBase host) { }
+        // A new service object for each call, as with IIS: Mono's host would keep one for all calls.
+        public void Validate(ServiceDescription description, ServiceHostBase host)
+        {
+            description.Behaviors.Find<ServiceBehaviorAttribute>().InstanceContextMode = InstanceContextMode.PerCall;
+        }
 
         public void ApplyDispatchBehavior(ServiceDescription description, ServiceHostBase host)
         {
