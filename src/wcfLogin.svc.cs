@@ -180,7 +180,7 @@ namespace WeddingMgntWCF
                 string strCont = ocUser.StoreUser(vmobileno, vemailAddress, vFirstName, vLastName, vAddress, vGenderId, vdob, vParentId, 0, vAdultStatus, vDialingCode, vPassword);
                 if (strCont == string.Empty)
                 {
-                    throw new Exception(ocUserAcc.ErrorLog);
+                    throw new Exception(ocUser.ErrorLog);
                 }
                 return strCont;
             }
@@ -214,9 +214,9 @@ namespace WeddingMgntWCF
                 string OTPverify = ocUser.MobileOTPGenrate(vMobileNumber, vDialingCode);
                 if (OTPverify == string.Empty)
                 {
-                    if (ocUserAcc.ErrorFlag)
+                    if (ocUser.ErrorFlag)
                     {
-                        throw new Exception(ocUserAcc.ErrorLog);
+                        throw new Exception(ocUser.ErrorLog);
                     }
                 }
                 return OTPverify;
@@ -308,7 +308,7 @@ namespace WeddingMgntWCF
                 string strJson = ocUser.StoreWeddingInfo(vWeddingName, vWeddingDate, vWeddingBudget, vUserId, vOccName, vEventTypeId);
                 if (strJson == string.Empty)
                 {
-                    throw new Exception(ocUserAcc.ErrorLog);
+                    throw new Exception(ocUser.ErrorLog);
                 }
                 return strJson;
             }
@@ -325,7 +325,7 @@ namespace WeddingMgntWCF
                 string strJson = ocUser.UpdateWeddingInfo(vWedInfoId, vWeddingName, vWeddingDate, vWeddingBudget, vUpdtaedBy, vEventTypeId);
                 if (strJson == string.Empty)
                 {
-                    throw new Exception(ocUserAcc.ErrorLog);
+                    throw new Exception(ocUser.ErrorLog);
                 }
                 return strJson;
             }
@@ -360,7 +360,7 @@ namespace WeddingMgntWCF
                 {
                     if (ocUser.ErrorFlag)
                     {
-                        throw new Exception(ocUserAcc.ErrorLog);
+                        throw new Exception(ocUser.ErrorLog);
                     }
                 }
                 return OTPverify;

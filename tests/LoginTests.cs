@@ -131,5 +131,13 @@ namespace WeddingMgntWCF.Tests
             Assert.StartsWith("Login :CheckAndValidateJson", Host.Call("wcfLogin.svc/Login", "not json"));
             Assert.StartsWith("Login :CheckAndValidateJson", Host.Call("wcfLogin.svc/Login", new { Text = "Ind" }));
         }
+
+        [Fact]
+        public void SignUpThatFailsAnswersWhy()
+        {
+            string answer = Host.Call("wcfLogin.svc/Login", new { Function = "SignUp", FirstName = "Ana", dob = "1990-05-01", Gender = "2", ParentId = "0", AdultStatus = "1" });
+            Assert.StartsWith("StoreAccountDetails :", answer);
+            Assert.Contains("null", answer);
+        }
     }
 }
