@@ -116,7 +116,7 @@ namespace WeddingMgntWCF
                 foreach (JProperty argument in request.Properties())
                 {
                     PropertyInfo property = GetType().GetProperty(argument.Name);
-                    if (property == null || property.Name.StartsWith("Error"))
+                    if (property == null)
                         continue;
                     JValue value = argument.Value as JValue;
                     object plain = value == null ? argument.Value.ToString(Formatting.None) : value.Value;
