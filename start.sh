@@ -26,7 +26,8 @@ echo $! >run/mono.pid
 nginx -p "$PWD/run/" -c "$PWD/stubs/nginx.conf"
 
 for i in $(seq 60); do
-    curl -sf -o /dev/null http://127.0.0.1:8080/wcfNewFileUpload.svc && break
+    curl -sf -o /dev/null http://127.0.0.1:8080/wcfNewFileUpload.svc && echo "WeddingMgntWCF answers at http://127.0.0.1:8080/" && exit 0
     sleep 1
 done
-echo "WeddingMgntWCF answers at http://127.0.0.1:8080/"
+echo "WeddingMgntWCF did not start: see run/mono.log" >&2
+exit 1
