@@ -83,7 +83,7 @@ namespace WeddingMgntWCF
                         foreach (string lines in mulitpleContents)
                         {
                             // Extract the content-type if specified
-                            Regex re = new Regex(@"(?<=content\-type:)(.*?)(?=\r\n)");
+                            Regex re = new Regex(@"(?<=content\-type:)(.*?)(?=\r\n)", RegexOptions.IgnoreCase);
                             Match contenttype = re.Match(lines);
 
 
@@ -97,7 +97,7 @@ namespace WeddingMgntWCF
                             Match name = re.Match(lines);
 
                             // Where does the header end and the data start?
-                            re = new Regex(@"(?<=content\-disposition:)(.*?)(?=\r\n\r\n)");
+                            re = new Regex(@"(?<=content\-disposition:)(.*?)(?=\r\n\r\n)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                             Match headerEnd = re.Match(lines);
 
 
@@ -138,6 +138,11 @@ namespace WeddingMgntWCF
                                 //increasing the startIndex for next set of data
                                 startIndex = startIndex + leftOver + headerEndIndex + "\r\n".Length;
 
+                            }
+                            else
+                            {
+                                //a part that holds no file (a plain field) moves the startIndex on as well
+                                startIndex = startIndex + encoding.GetByteCount(delimiter + lines);
                             }
 
                         }
@@ -290,6 +295,8 @@ namespace WeddingMgntWCF
             return sReturnJson;
         }
 
+        static readonly string[] ImageExtensions = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".webp", ".heic" };
+
         private static string GetPathInFolder(string folder, string fileName)
         {
             string baseFull = Path.GetFullPath(folder);
@@ -298,7 +305,7 @@ namespace WeddingMgntWCF
             {
                 baseFull += Path.DirectorySeparatorChar;
             }
-            if (!full.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase))
+            if (!full.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase) || Array.IndexOf(ImageExtensions, Path.GetExtension(full).ToLowerInvariant()) < 0)
             {
                 throw new ArgumentException("Invalid file name: " + fileName);
             }
@@ -366,7 +373,7 @@ namespace WeddingMgntWCF
                     sReturnJson = giveJson(ResultData);
                 }
 
-                if (OldFileName != string.Empty)
+                if (OldFileName != string.Empty && uploadClass.Success && !uploadClass.MyContents.Exists(file => file.PropertyName == OldFileName))
                 {
                     string SavePath = GetPathInFolder(ImgUploadingFolder + EventId, OldFileName);
 

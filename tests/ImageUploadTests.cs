@@ -68,6 +68,10 @@ namespace WeddingMgntWCF.Tests
             AssertStored(folder, "second.jpg");
             Assert.False(File.Exists(Path.Combine(Host.Root, "src", folder, "first.jpg")));
             Assert.Equal("second.jpg", Host.Sql("SELECT ImageName FROM SaveTheDate WHERE STDId = @p0", int.Parse(stdId)));
+
+            // A new image under the old one's name stays.
+            Upload("MySaveTheDate?EventId=" + made[1] + "&UserId=" + made[0] + "&bSTDId=1&STDId=" + stdId + "&OldFileName=second.jpg", "second.jpg");
+            AssertStored(folder, "second.jpg");
         }
 
         [Fact]
@@ -103,6 +107,22 @@ namespace WeddingMgntWCF.Tests
             string name = Guid.NewGuid().ToString("N") + ".jpg";
             Assert.StartsWith("Error :", (string)Upload("MyUpload?UserId=1&AlbumId=1", "../" + name));
             Assert.False(File.Exists(Path.Combine(Host.Root, "src/AlbumImage", name)));
+            Assert.StartsWith("Error :", (string)Upload("MyUpload?UserId=1&AlbumId=1", name + ".aspx"));
+            Assert.False(File.Exists(Path.Combine(Host.Root, "src/AlbumImage/1", name + ".aspx")));
+        }
+
+        [Fact]
+        public void ImageAfterAPlainFieldWithCapitalizedHeadersIsStored()
+        {
+            byte[] bytes = new byte[1000];
+            new Random().NextBytes(bytes);
+            string name = Guid.NewGuid().ToString("N") + ".jpg";
+            List<byte> body = new List<byte>(Encoding.ASCII.GetBytes("--b0und4ry\r\nContent-Disposition: form-data; name=\"caption\"\r\n\r\nOur day\r\n"
+                + "--b0und4ry\r\nContent-Disposition: form-data; name=\"" + name + "\"\r\nContent-Type: image/jpeg\r\n\r\n"));
+            body.AddRange(bytes);
+            body.AddRange(Encoding.ASCII.GetBytes("\r\n--b0und4ry--\r\n"));
+            Host.Post("wcfImageUpload.svc/MyUpload?UserId=1&AlbumId=1", body.ToArray(), "multipart/form-data; boundary=b0und4ry");
+            Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(Host.Root, "src/AlbumImage/1", name)));
         }
     }
 }
