@@ -295,8 +295,6 @@ namespace WeddingMgntWCF
             return sReturnJson;
         }
 
-        static readonly string[] ImageExtensions = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".webp", ".heic" };
-
         private static string GetPathInFolder(string folder, string fileName)
         {
             string baseFull = Path.GetFullPath(folder);
@@ -305,7 +303,7 @@ namespace WeddingMgntWCF
             {
                 baseFull += Path.DirectorySeparatorChar;
             }
-            if (!full.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase) || Array.IndexOf(ImageExtensions, Path.GetExtension(full).ToLowerInvariant()) < 0)
+            if (!full.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase) || Array.IndexOf(clsComman.ImageExtensions, Path.GetExtension(full).ToLowerInvariant()) < 0)
             {
                 throw new ArgumentException("Invalid file name: " + fileName);
             }

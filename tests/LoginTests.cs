@@ -105,6 +105,8 @@ namespace WeddingMgntWCF.Tests
             Assert.Equal("1", (string)Host.Login(part1)["data"]);
             Assert.Equal(Host.Url + "WeddingImage/" + made[1] + "/cover.jpg", (string)Host.Login(part2)["data"]);
             Assert.Equal(image, File.ReadAllBytes(Path.Combine(Host.Root, "src/WeddingImage", made[1], "cover.jpg")));
+            Assert.Equal("0", (string)Host.Login(new { Function = "StoreWeddingImage", WeddinginfoId = made[1], ImageName = "cover.aspx", IdString = idString, ImagePart = "1/1", BaseImage = base64 })["success"]);
+            Assert.False(File.Exists(Path.Combine(Host.Root, "src/WeddingImage", made[1], "cover.aspx")));
         }
 
         [Fact]

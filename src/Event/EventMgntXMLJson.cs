@@ -13,10 +13,13 @@ namespace Event
 
         // The app sends a large image as base64 in parts "k/n"; each is appended to
         // <imgPath><idString>.part, and the last decodes the whole into <imgPath><id>/<imageName>.
+        // Names that hold a folder, and image names with no image extension, are refused.
         public string StoreWeddingImage(int vWeddingInfoId, string vImageName, string vIdString, string vImagePart, string vBaseImage, string vImgPath)
         {
             return Try(() =>
             {
+                if ((vImageName + vIdString).IndexOfAny(new[] { '/', '\\' }) >= 0 || Array.IndexOf(clsComman.ImageExtensions, Path.GetExtension(vImageName).ToLowerInvariant()) < 0)
+                    return Refuse("Invalid file name: " + vImageName);
                 string[] strPart = vImagePart.Split('/');
                 string strFolder = vImgPath + vWeddingInfoId + "/";
                 string strPartFile = vImgPath + vIdString + ".part";
