@@ -303,7 +303,7 @@ namespace WeddingMgntWCF
             {
                 baseFull += Path.DirectorySeparatorChar;
             }
-            if (!full.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase) || Array.IndexOf(clsComman.ImageExtensions, Path.GetExtension(full).ToLowerInvariant()) < 0)
+            if (!full.StartsWith(baseFull, StringComparison.OrdinalIgnoreCase) || !clsComman.IsImageName(full))
             {
                 throw new ArgumentException("Invalid file name: " + fileName);
             }

@@ -1,11 +1,18 @@
+using System;
 using System.Configuration;
+using System.IO;
 
 namespace Common
 {
     public class clsComman
     {
-        // The names under which the services store images in the site's web-served folders.
-        public static readonly string[] ImageExtensions = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".webp", ".heic" };
+        static readonly string[] ImageExtensions = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".webp", ".heic" };
+
+        // Whether the services may store a file of that name in the site's web-served folders.
+        public static bool IsImageName(string vName)
+        {
+            return Array.IndexOf(ImageExtensions, Path.GetExtension(vName).ToLowerInvariant()) >= 0;
+        }
 
         // The site's base URL (appSettings SiteURL, ending with "/").
         public string GetURL()

@@ -18,7 +18,7 @@ namespace Event
         {
             return Try(() =>
             {
-                if ((vImageName + vIdString).IndexOfAny(new[] { '/', '\\' }) >= 0 || Array.IndexOf(clsComman.ImageExtensions, Path.GetExtension(vImageName).ToLowerInvariant()) < 0)
+                if ((vImageName + vIdString).IndexOfAny(new[] { '/', '\\' }) >= 0 || !clsComman.IsImageName(vImageName))
                     return Refuse("Invalid file name: " + vImageName);
                 string[] strPart = vImagePart.Split('/');
                 string strFolder = vImgPath + vWeddingInfoId + "/";
