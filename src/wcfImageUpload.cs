@@ -67,7 +67,7 @@ namespace WeddingMgntWCF
 
 
                     // Copy to a string for header parsing
-                    string content = System.Text.ASCIIEncoding.UTF8.GetString(data);
+                    string content = Encoding.UTF8.GetString(data);
 
                     int startIndex = 0;
 
@@ -123,7 +123,7 @@ namespace WeddingMgntWCF
 
                                 byte[] newbuffer = new byte[leftOver];
                                 Buffer.BlockCopy(data, fileStart, newbuffer, 0, leftOver);
-                                string stringNewBuffer = System.Text.ASCIIEncoding.UTF8.GetString(newbuffer);
+                                string stringNewBuffer = Encoding.UTF8.GetString(newbuffer);
 
                                 MyContent objContent = new MyContent();
                                 objContent.Data = newbuffer;
@@ -564,7 +564,7 @@ namespace WeddingMgntWCF
                         if (VImage != string.Empty)
                         {
                             string[] MyVImages = VImage.Split('|');
-                            OnlyImgName = Convert.ToString(MyVImages[0]);
+                            OnlyImgName = MyVImages[0];
                             Isdefault = Convert.ToInt32(MyVImages[1]);
                             IsUpdate = Convert.ToInt32(MyVImages[2]);
                         }
@@ -696,7 +696,7 @@ namespace WeddingMgntWCF
                         if (VImage != string.Empty)
                         {
                             string[] MyVImages = VImage.Split('|');
-                            OnlyImgName = Convert.ToString(MyVImages[0]);
+                            OnlyImgName = MyVImages[0];
                        
                         }
 
