@@ -21,9 +21,8 @@ namespace UserMaster
                     return Refuse("Email already registered");
                 string strOTP = NewOTP();
                 SendMail(vEmail, "Your sign-up OTP", "Dear " + vFirstName + ",\r\n\r\nYour OTP is " + strOTP + ".");
-                object userId = Scalar("INSERT INTO Users (MobileNo, Email, FirstName, LastName, Address, GenderId, DOB, ParentId, CreatedBy, AdultStatus, DialingCode, Password, OTP) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12) RETURNING UserId",
+                return NewId("INSERT INTO Users (MobileNo, Email, FirstName, LastName, Address, GenderId, DOB, ParentId, CreatedBy, AdultStatus, DialingCode, Password, OTP) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12) RETURNING UserId",
                     vMobileNo, vEmail, vFirstName, vLastName, vAddress, vGenderId, vDob, vParentId, vCreatedBy, vAdultStatus, vDialingCode, vPassword, strOTP);
-                return Answer(Convert.ToString(userId));
             });
         }
 
