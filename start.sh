@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Builds WeddingMgntWCF and (re)starts it: PostgreSQL (database weddingmgnt, schema loaded on each
 # start), Mono's FastCGI ASP.NET host on src/ behind nginx on 127.0.0.1:8080.
-# Run-time files (logs, uploads, mail, the SMS log) go to run/.
+# The host's logs, UploadFile's files, mail and the SMS log go to run/; the services write their own
+# log (Wedding.log) and the images they store under src/.
 set -e
 cd "$(dirname "$0")"
 PACKAGES="mono-devel mono-fastcgi-server4 nginx-light postgresql"
